@@ -165,9 +165,9 @@ public class MainController : MonoBehaviour
 				var sr        = File.OpenText(filePath + "SaveFile.trl");
 				var str       = sr.ReadLine();
 				sr.Close();
-				string pScore          = str.Substring(0, str.IndexOf(","));
-				string pHighScore      = str.Substring(str.IndexOf(",") + 1, str.IndexOf("'") - str.IndexOf(",") - 1);
-				string pSuperHighScore = str.Substring(str.IndexOf("'") + 1,  str.Length - str.IndexOf("'") - 1);
+				string pScore          = str.Substring(0, str.IndexOf(','));
+				string pHighScore      = str.Substring(str.IndexOf(',') + 1, str.IndexOf('\'') - str.IndexOf(',') - 1);
+				string pSuperHighScore = str.Substring(str.IndexOf('\'') + 1,  str.Length - str.IndexOf('\'') - 1);
 				pScore                 = XorCrypt(pScore,          _key);
 				pHighScore             = XorCrypt(pHighScore,      _key);
 				pSuperHighScore        = XorCrypt(pSuperHighScore, _key);
@@ -428,8 +428,8 @@ public class MainController : MonoBehaviour
 		print("WIN");
 		// The pot doubles. For example, a 50 stake becomes 100 and then 200. The high score is the
 		// previous score plus the pot before doubling.
-		CurrentTotalBet(_currentWinBalance * 2);
 		ChangeHighScore(_currentWinBalance + _oldHighScore);
+		CurrentTotalBet(_currentWinBalance * 2);
 		ReadyToGo();
 	}
 	private void Draw()
