@@ -132,7 +132,7 @@ public class MainController : MonoBehaviour
 		string filePath       = (Application.platform == RuntimePlatform.Android) ? Application.persistentDataPath + Path.DirectorySeparatorChar + "/" : string.Empty;
 		try
 		{
-			var sw = File.CreateText(filePath + "SaveFile.trl");
+			using var sw = File.CreateText(filePath + "SaveFile.trl");
 			sw.WriteLine(str);
 			sw.Close();
 		}
@@ -162,7 +162,7 @@ public class MainController : MonoBehaviour
 
 			try
 			{
-				var sr        = File.OpenText(filePath + "SaveFile.trl");
+				using var sr  = File.OpenText(filePath + "SaveFile.trl");
 				var str       = sr.ReadLine();
 				sr.Close();
 				string pScore          = str.Substring(0, str.IndexOf(','));
